@@ -1,7 +1,7 @@
 // The engine's part, in one short console program: it opens scene 0, runs the frames (each behaviour's Start once,
-// then Update every frame), passes on the player's taps and the physics' contacts, and loads the scene that
-// SceneManager.LoadScene asks for after the frame. It reads one command a line from standard input; the README
-// lists them. The tests drive the same scenes and frames.
+// then FixedUpdate at each physics step and Update every frame), passes on the player's taps and the physics'
+// contacts, and loads the scene that SceneManager.LoadScene asks for after the frame. It reads one command a line
+// from standard input; the README lists them. The tests drive the same scenes and frames.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,6 +15,8 @@ public static class engine {
 
 	public const float frame_time = 0.02f;
 	public static int scene;
+	// The scaled time that no physics step has taken yet: a step takes frame_time of it, so none runs while paused.
+	static float physics_time;
 	static readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
 	const BindingFlags any_method = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
@@ -42,6 +44,7 @@ public static class engine {
 		Input.keys_down.Clear();
 		Application.quit_called = false;
 		SceneManager.pending_scene = null;
+		physics_time = 0;
 		load(0);
 		frame();
 	}
@@ -75,7 +78,11 @@ public static class engine {
 		var behaviours = all<MonoBehaviour>().ToList();
 		foreach (var behaviour in behaviours.Where(b => b.gameObject.activeInHierarchy && started.Add(b)))
 			send(behaviour, "Start");
-		foreach (var behaviour in behaviours.Where(b => b.gameObject.activeInHierarchy && started.Contains(b)))
+		var running = behaviours.Where(b => b.gameObject.activeInHierarchy && started.Contains(b));
+		for (physics_time += Time.deltaTime; physics_time >= frame_time; physics_time -= frame_time)
+			foreach (var behaviour in running)
+				send(behaviour, "FixedUpdate");
+		foreach (var behaviour in running)
 			send(behaviour, "Update");
 		Input.keys_down.Clear();
 		if (SceneManager.pending_scene is int index) {

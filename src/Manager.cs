@@ -26,6 +26,7 @@ public class manager : MonoBehaviour {
 	AudioSource sound_engine_source;
 	private admob.Admob ad;
 	int remove_ads;
+	bool gameover_ad_shown;
 
 
 
@@ -253,11 +254,12 @@ public class manager : MonoBehaviour {
 		
 		if (gameover == true &&  level_cleared == false) {
 
-			// A stored value of 10 marks that ads were removed.
-			if (remove_ads == 10) {
+			// A stored value of 10 marks that ads were removed. The interstitial is shown once.
+			if (remove_ads == 10 || gameover_ad_shown) {
 
 			} else {	
 				ad.showInterstitial (); 
+				gameover_ad_shown = true;
 			}
 			// An audio_status of 0 means sound is on, so the engine is muted on the end screens.
 			if (audio_status == 0) {
@@ -267,7 +269,7 @@ public class manager : MonoBehaviour {
 		}
 
 		if (level_cleared == true && gameover != true) {
-			if (remove_ads == 10) {
+			if (remove_ads == 10 || level_unlocked_check) {
 
 			} else {
 	
@@ -278,8 +280,8 @@ public class manager : MonoBehaviour {
 
 
 			stars = PlayerPrefs.GetInt ("stars" + current_level);
-			// This branch sets the flag below, so stars and unlocking are handled once even though
-			// this method runs every frame.
+			// This branch sets the flag below, so the interstitial, stars and unlocking are handled
+			// once even though this method runs every frame.
 			if (level_unlocked_check == false) {
 			
 				if (audio_status == 0) {

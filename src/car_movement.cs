@@ -70,9 +70,9 @@ public class car_movement : MonoBehaviour {
 		sound_brake_source = GameObject.Find("brake_sound").GetComponent<AudioSource>();
 
 		// reference to all the audio clips
-		sound_crate_clip = sound_crate_source.GetComponent<AudioClip>();
-		sound_wooden_barrel_clip = sound_wooden_barrel_source.GetComponent<AudioClip>();
-		sound_metal_barrel_clip = sound_metal_barrel_source.GetComponent<AudioClip>();	
+		sound_crate_clip = sound_crate_source.clip;
+		sound_wooden_barrel_clip = sound_wooden_barrel_source.clip;
+		sound_metal_barrel_clip = sound_metal_barrel_source.clip;	
 
 		//	 audio status check various var gets and sets
 		audio_status = PlayerPrefs.GetInt("audio_status");

@@ -14,8 +14,8 @@ public class wheel_stabilizer : MonoBehaviour {
 
 	}
 	
-	// Update is called once per frame
-	void Update () {
+	// FixedUpdate is called once per physics step, so the forces do not follow the frame rate
+	void FixedUpdate () {
 		WheelHit hit;
 		float travelL = 1.0F;
 		float travelR = 1.0F;

@@ -112,7 +112,14 @@ namespace UnityEngine {
 
 		public void SetActive(bool value) { active = value; }
 
-		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
+		/// <summary>
+		/// As in the engine, only a component or an interface can be asked for; any other type throws.
+		/// </summary>
+		public T GetComponent<T>() {
+			if (!typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsInterface)
+				throw new ArgumentException("GetComponent: " + typeof(T).Name + " is no component");
+			return components.OfType<T>().FirstOrDefault();
+		}
 
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 
@@ -208,6 +215,7 @@ namespace UnityEngine {
 	/// frame it was played in.
 	/// </summary>
 	public class AudioSource : Component {
+		public AudioClip clip;
 		public bool loop;
 		public float volume = 1;
 		public bool isPlaying { get; private set; }

@@ -269,7 +269,7 @@ public class jobs_tests {
 		engine.wait(0.5f);
 		Assert.True(active("canvas_gameover"));
 		Assert.Equal(0, sound("engine_sound").volume);
-		Assert.True(ad.interstitials_shown > interstitials);
+		Assert.Equal(interstitials + 1, ad.interstitials_shown);
 	}
 
 	[Fact]
@@ -281,10 +281,12 @@ public class jobs_tests {
 		car_place.position = finish + new Vector3(1.1f, 0, 0);
 		engine.frame();
 		Assert.False(level.level_cleared);
+		int interstitials = ad.interstitials_shown;
 		car_place.position = finish + new Vector3(0.9f, 5, -0.9f);
 		engine.frame();
 		engine.frame();
 		Assert.True(active("canvas_level_cleared"));
+		Assert.Equal(interstitials + 1, ad.interstitials_shown);
 		Assert.Equal("star3", texture("lev_stars"));
 		Assert.Equal(3, PlayerPrefs.GetInt("stars1"));
 		Assert.Equal(2, PlayerPrefs.GetInt("levels_unlocked"));
@@ -325,6 +327,7 @@ public class jobs_tests {
 	[Fact]
 	public void driving_controls_set_the_wheels_and_the_engine_and_brake_sounds() {
 		play(1);
+		Assert.True(sound("engine_sound").isPlaying);
 		car.set_acc(1);
 		car.set_h(-1);
 		car.set_brake(1);
@@ -400,6 +403,9 @@ public class jobs_tests {
 		Assert.Equal(engine.find("wheel_fl").transform.position.ToString(), body.forces[0].position.ToString());
 		Assert.Equal(-6400, body.forces[1].force.y, 0);
 		Assert.Equal(engine.find("wheel_fr").transform.position.ToString(), body.forces[1].position.ToString());
+		level_menu.pause_but();
+		engine.frame();
+		Assert.Empty(body.forces);
 	}
 
 	[Fact]
