@@ -47,9 +47,9 @@ public class manager : MonoBehaviour {
 	/// scene when this runs. Each is found before it is hidden.
 	/// </summary>
 	void initialize_levels(int cur_lev){
-		{
-			int r;
-			for(int i=0;i<24;i+=1) { r = i + 1; levels[i] = GameObject.Find("level" + r ); levels[i].SetActive(false); };	
+		for(int i=0;i<24;i++) {
+			levels[i] = GameObject.Find("level" + (i + 1));
+			levels[i].SetActive(false);
 		}
 		// Levels that share a slot stack: level n also shows the pieces of earlier levels n-3, n-6
 		// and so on in that slot. A garage is hidden where a later piece takes its place.
@@ -226,7 +226,6 @@ public class manager : MonoBehaviour {
 		carposition = GameObject.Find ("carposition"+current_car_position);
 
 
-		position = new Vector3(0f,0f,0f);
 		position = carposition.transform.position;
 		rotate = carposition.transform.eulerAngles.y;
 
