@@ -43,7 +43,6 @@ public class main_gui : MonoBehaviour {
 	// texture 2 array
 	public Texture[] levels;
 	public Texture level_lock;
-	private Texture temp;
 
 	public void set_texture_array()
 	{
@@ -78,7 +77,6 @@ public class main_gui : MonoBehaviour {
 	{	
 		for(int i = 2; i < 25; i++)
 		{
-			temp = levels[i - 2];
 			if(i > unlocked)
 			{	
 				GameObject.Find("level" + i).GetComponent<RawImage>().texture = level_lock;
@@ -87,7 +85,7 @@ public class main_gui : MonoBehaviour {
 			else
 			{
 				
-				GameObject.Find("level" + i).GetComponent<RawImage>().texture = temp;
+				GameObject.Find("level" + i).GetComponent<RawImage>().texture = levels[i - 2];
 			}
 		}
 		
@@ -350,15 +348,12 @@ public class main_gui : MonoBehaviour {
 	{
 		manage_click_audio();
 		
-		int temp;
-		temp = PlayerPrefs.GetInt("control_selected");
-
 		ster_but.GetComponent<RawImage>().texture = ster;
 		but_but.GetComponent<RawImage>().texture = but;
 		tilt_but.GetComponent<RawImage>().texture = tilt;
 		
 		
-		switch(temp)
+		switch(PlayerPrefs.GetInt("control_selected"))
 		{
 		case 1:
 			ster_but.GetComponent<RawImage>().texture = ster_selected;
